@@ -1,0 +1,11 @@
+using Enterprise.Configuration.Subsets.Logging;
+
+namespace Enterprise.Containers
+{
+    public interface ILogsFolderAwareCrashDumpCreatingUnhandledExceptionsHandler
+    {
+        ILoggerFolderSettingsSubset LogsFolder { get; set; }
+
+        string GetDumpFolder();
+    }
+}
