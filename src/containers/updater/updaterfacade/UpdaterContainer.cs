@@ -13,6 +13,7 @@ using Enterprise.Common.Services.Wcf;
 using Enterprise.Common.Threading;
 using Enterprise.Common.Utilities;
 using Enterprise.Configuration.Subsets.Updates;
+using Enterprise.Eka.Interfaces;
 using Enterprise.UpdaterFacade;
 using Enterprise.UpdaterFacade.UpdaterServices;
 using Enterprise.UpdaterPDK.AI.Interop;
