@@ -16,12 +16,10 @@ namespace Enterprise.AmPDK.Interop
         {
             InstallationId = installationId;
             BasesFolder = basesFolder;
-            PersistentQueueFolder = persistentQueueFolder;
         }
 
         public Guid InstallationId { get; }
         public string BasesFolder { get; }
-        public string PersistentQueueFolder { get; }
     }
 
     public class AntivirusInfrastructure

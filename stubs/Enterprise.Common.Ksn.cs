@@ -15,20 +15,14 @@ namespace Enterprise.Common.Ksn
     {
         public KsnPathProvider(string ksnDataPath, KsnProductInfo ksnProductInfo)
         {
-            KsnDataPath = ksnDataPath;
         }
-
-        public string KsnDataPath { get; }
     }
 
     public class KsnProductInfo
     {
         public KsnProductInfo(string productName)
         {
-            ProductName = productName;
         }
-
-        public string ProductName { get; }
     }
 
     public class ZufLightStatisticsSenderAdapterForPool : IZufLightStatisticsSender

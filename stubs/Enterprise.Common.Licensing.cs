@@ -23,9 +23,6 @@ namespace Enterprise.Common.Licensing
     {
         public ProxySettings(string address)
         {
-            Address = address;
         }
-
-        public string Address { get; }
     }
 }

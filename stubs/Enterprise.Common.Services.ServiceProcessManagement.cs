@@ -125,10 +125,7 @@ namespace Enterprise.Common.Services.ServiceProcessManagement
             MemoryUsageLimitationPolicy policy, string serviceExecutableName, FallbackManager fallbackManager,
             ISpecificComponentFailureStatisticsSender failureStatisticsSender)
         {
-            Policy = policy;
         }
-
-        public MemoryUsageLimitationPolicy Policy { get; }
     }
 
     public class MemoryUsageLoggingDaemon

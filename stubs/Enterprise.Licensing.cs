@@ -102,10 +102,7 @@ namespace Enterprise.Licensing
             IComponentLogger<LicensingEventType> logger,
             TimeSpan refreshPeriod)
         {
-            Provider = provider;
         }
-
-        public ILicensingProvider Provider { get; }
     }
 
     public class LicensingKeyDataProvider : ILicensingKeyDataProvider

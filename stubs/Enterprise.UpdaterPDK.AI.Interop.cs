@@ -12,13 +12,11 @@ namespace Enterprise.UpdaterPDK.AI.Interop
     {
         public UpdaterEnvironment(string selfUpdaterBasesFolder, string persistentQueueDbPath, string klavaBasesFolder, KsnPathProvider ksnPathProvider, KsnProductInfo ksnProductInfo, string productVersion, Guid installationId)
         {
-            SelfUpdaterBasesFolder = selfUpdaterBasesFolder;
             PersistentQueueDbPath = persistentQueueDbPath;
             KlavaBasesFolder = klavaBasesFolder;
             InstallationId = installationId;
         }
 
-        public string SelfUpdaterBasesFolder { get; }
         public string PersistentQueueDbPath { get; }
         public string KlavaBasesFolder { get; }
         public Guid InstallationId { get; }
