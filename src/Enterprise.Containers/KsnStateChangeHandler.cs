@@ -11,13 +11,5 @@ namespace Enterprise.Containers
         }
 
         public IKsnStateChangeNotifier Notifier { get; }
-
-        public void KsnStateChanged(bool isInLimitedState)
-        {
-        }
-
-        public void KsnSegmentChanged(string oldSegmentName, string newSegmentName, bool needToNotifyUser)
-        {
-        }
     }
 }
