@@ -16,18 +16,26 @@ namespace Enterprise.Containers
 		{
 			_tempDirectory = new TemporaryDirectory( Path.GetTempPath( ) );
 
-			if( settingsDbFilePath.IsNotBlank( ) && saveChanges == false )
+			try
 			{
-				_settingsKvdbDeletionProtector = CopyAndProtectFromDeletion( settingsDbFilePath );
-				settingsDbFilePath = _settingsKvdbDeletionProtector.Name;
-			}
+				if( settingsDbFilePath.IsNotBlank( ) && saveChanges == false )
+				{
+					_settingsKvdbDeletionProtector = CopyAndProtectFromDeletion( settingsDbFilePath );
+					settingsDbFilePath = _settingsKvdbDeletionProtector.Name;
+				}
 
-			if( dataDbFilePath.IsNotBlank( ) && saveChanges == false )
-			{
-				_storageKvdbDeletionProtector = CopyAndProtectFromDeletion( dataDbFilePath );
-				dataDbFilePath = _storageKvdbDeletionProtector.Name;
+				if( dataDbFilePath.IsNotBlank( ) && saveChanges == false )
+				{
+					_storageKvdbDeletionProtector = CopyAndProtectFromDeletion( dataDbFilePath );
+					dataDbFilePath = _storageKvdbDeletionProtector.Name;
+				}
+				InfrastructureConfig = new InfrastructureConfig( appCoreDllFolder, settingsDbFilePath, dataDbFilePath, saveChanges, saveChanges, esmFiles );
 			}
-			InfrastructureConfig = new InfrastructureConfig( appCoreDllFolder, settingsDbFilePath, dataDbFilePath, saveChanges, saveChanges, esmFiles );
+			catch
+			{
+				FreeHeldConfig( );
+				throw;
+			}
 		}
 
 		public InfrastructureConfig InfrastructureConfig
