@@ -99,7 +99,7 @@ namespace Enterprise.Containers
                                                                                                     getEventLogTraceListener(),
                                                                                                     rollingFileTraceListener(),
                                                                                                     postMortemAnalysisFacilitatingTraceListener(),
-                                                                                                    isJsonLogEnabled ? rollingJsonTraceListener() : (ITraceListener)new NothingDoingTraceListener()
+                                                                                                    isJsonLogEnabled ? rollingJsonTraceListener() : new NothingDoingTraceListener()
                                                                                                   } ),
                                                                       true ) );
 

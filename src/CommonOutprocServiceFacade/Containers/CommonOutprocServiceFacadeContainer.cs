@@ -203,8 +203,7 @@ namespace Enterprise.Containers
             _outprocServiceConsumedServicesPublisher();
 
             return _useSingleProcessController()
-                ? (IServiceOutprocControllerWithState)
-                  new SingleProcessServiceOutprocController(
+                ? new SingleProcessServiceOutprocController(
                       _jobExecuter(),
                       _serviceInstanceControllerLogger(),
                       _timeoutTerminationMode(),

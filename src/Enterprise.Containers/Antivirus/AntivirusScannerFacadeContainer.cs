@@ -52,9 +52,9 @@ namespace Enterprise.Containers.Antivirus
             _additionalAntivirusOperationsTimeout = container.RegisterOverridableSingleton(() => _additionalAntivirusOperationsTimeout, () => TimeSpan.FromMinutes(10));
         }
 
-        private AntivirusScannerAdapterForPool CreateAntivirusScannerAdapterForPool(IObjectsPool<Scanning.Antivirus.IProductAntivirusScanner> getServicePool)
+        private AntivirusScannerAdapterForPool CreateAntivirusScannerAdapterForPool(IObjectsPool<Scanning.Antivirus.IProductAntivirusScanner> servicePool)
         {
-            return new AntivirusScannerAdapterForPool(getServicePool, _antivirusInfrastructureTimeout(), CommonOutprocServiceFacadeContainer.ServiceOutprocControllerWithState(), _supportInformationLogger());
+            return new AntivirusScannerAdapterForPool(servicePool, _antivirusInfrastructureTimeout(), CommonOutprocServiceFacadeContainer.ServiceOutprocControllerWithState(), _supportInformationLogger());
         }
     }
 }

@@ -82,7 +82,7 @@ namespace Enterprise.Containers
 			var processFailureEventSaver = RegisterSingleton<IProcessFailureEventSaver>(CreateProcessFailureEventSaver);
 
 			Infrastructure = new OutprocServiceBaseInfrastructureContainer(Container, 
-				new Func<IResourceProvider>(() => resourceProviderFactory.CreateResourceProvider(ProductCulture())));
+				() => resourceProviderFactory.CreateResourceProvider(ProductCulture()));
 			Configuration = new OutprocServiceConfigurationContainer(Container, ServiceProvider, Infrastructure);
 			RegisterCrashDumpCreatingUnhandledExceptionsHandler(eagerObjectsInitializer, crashStatisticsSender, processFailureEventSaver, processCrashHandlerGetter);
 			var loggerConfiguration = RegisterSingleton(() => ConfigureLogger(LoggingHelpers.CreateProductLogsLoggerConfiguration(Infrastructure.InstallationPathResolver(), logFilePrefix)));
@@ -104,11 +104,7 @@ namespace Enterprise.Containers
 
 			RegisterSubsetVersionWatcher(monitoredSubsets);
 
-			this._jobExecuterFactory = RegisterSingleton(() =>
-			{
-				var jobExecuterFactory = new SynchronizableJobExecuterFactory(new CurrentProcessThreadsLogger(Logging.ComponentLogger()));
-				return jobExecuterFactory;
-			});
+			this._jobExecuterFactory = RegisterSingleton(() => new SynchronizableJobExecuterFactory(new CurrentProcessThreadsLogger(Logging.ComponentLogger())));
 
 			EmptyBasesChecker = RegisterSingleton(() => new EmptyBasesChecker(DataPathResolver()));
 
@@ -149,7 +145,7 @@ namespace Enterprise.Containers
 
 		public Func<CultureInfo> ProductCulture
 		{
-			get { return new Func<CultureInfo>(_productLocalizationProvider().CreateCultureInfo); }
+			get { return _productLocalizationProvider().CreateCultureInfo; }
 		}
 
 		public Func<IObjectStore> ObjectStore

@@ -58,7 +58,7 @@ namespace Enterprise.Containers.Licensing
             IComponentLogger<LicensingEventType> logger,
             IJobExecuter jobExecuter)
         {
-            var licensingStatusProviderWithCaching = new LicensingStatusProviderWithCaching(
+            return new LicensingStatusProviderWithCaching(
                 licensingStatusProvider,
                 LicensingStatusManager(),
                 subsetUpdatedEventSource,
@@ -68,8 +68,6 @@ namespace Enterprise.Containers.Licensing
                 configurationLoader,
                 cachingPeriod: TimeSpan.FromHours(1),
                 jobExecuter: jobExecuter);
-
-            return licensingStatusProviderWithCaching;
         }
 
         private LicensingStatusChangedEventManager CreateLicensingStatusManager()
